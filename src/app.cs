@@ -166,6 +166,8 @@ namespace PasteOff {
 			// like "my_shot.png".
 			string fileTitle = FudgeFileName (title); // strip out bad chars and add file extension
 			string fileSaved = SaveBitmap (fileTitle); // save the bitmap with the chosen file extension
+			if (fileSaved != "")
+				fileTitle = System.IO.Path.GetFileName (fileSaved); // Renumber may have changed the name
 
 			switch (config.ClipOutputType) {
 				case Settings.ClipOutput.None:
@@ -195,9 +197,9 @@ namespace PasteOff {
 
 			string filename;
 
-			// The folder comes from config as entered, so the path is a plain concatenation with
-			// one backslash.
-			filename = config.UserTargetFolder + @"\" + title;
+			// The folder comes from config as entered; Path.Combine joins it with the platform's
+			// separator, so the overwrite check and the save look at the same file.
+			filename = System.IO.Path.Combine(config.UserTargetFolder, title);
 
 			try
 			{
@@ -321,7 +323,13 @@ namespace PasteOff {
 							return filename;
 						return "";
 				    case Settings.OverwriteActions.Renumber:
-						return "";
+						// Keeps the existing file: shot.png becomes shot_1.png, shot_2.png, ...
+						string ext = System.IO.Path.GetExtension(filename);
+						string stem = filename.Substring(0, filename.Length - ext.Length);
+						int number = 1;
+						while (System.IO.File.Exists(stem + "_" + number + ext))
+							number++;
+						return stem + "_" + number + ext;
 					case Settings.OverwriteActions.Overwrite:
 					default:
 						return filename;
