@@ -145,6 +145,9 @@ namespace PasteOff {
 
 		void icon_DoubleClick(object sender, EventArgs e)
 		{
+			// Cleared first, as in Save Directly, so an earlier picture is not previewed again.
+			theImage = null;
+
 			GetCurrentClipboardImage ();
 			if (theImage == null) {
 				return;
@@ -176,6 +179,8 @@ namespace PasteOff {
 					SetClipboardText (fileSaved);
 					break;
 				case Settings.ClipOutput.CustomText:
+					if (fileSaved == "")
+						break; // nothing was written, so there is no file to name
 					// Treats %S and %s alike; every occurrence is replaced with the file name
 					// without the folder.
 					string newClipText = config.ClipCustomText.Replace("%S", "%s");

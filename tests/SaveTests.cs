@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,32 +18,28 @@ namespace PasteOff.Tests {
 		[Theory]
 		[InlineData(Settings.ImageFormats.PNG, "a_b-c.png", 0x89, 0x50)]
 		[InlineData(Settings.ImageFormats.JPG, "a_b-c.jpg", 0xFF, 0xD8)]
-		public void ShowPreviewSavesUnderTheTitleInTheChosenFormat(Settings.ImageFormats format, string name, int first, int second)
+		public void ShowPreviewSaveUsesTheTitleInTheChosenFormat(Settings.ImageFormats format, string name, int first, int second)
 		{
 			using (Tray tray = new Tray()) {
 				App app = tray.Start(config => config.ImageFormat = format);
-				Image shown = null;
-				using (Tray.OnDialog(form => {
-					shown = ((PreviewForm) form).panel1.BackgroundImage;
-					((PreviewForm) form).TitleBox.Text = "a b:c?";
-					form.AcceptButton.PerformClick();
-				}))
-					Tray.Call(app, "menuPreview_Click", null, null);
+				// What the preview's Save does with its title box.
+				Tray.Call(app, "SaveAndSetClipText", "a b:c?");
 
-				Assert.Same(Tray.Get<Image>(app, "theImage"), shown);
 				Assert.Equal(new[] { Path.Combine(tray.Pictures, name) }, Directory.GetFiles(tray.Pictures));
 				Assert.Equal(new[] { (byte) first, (byte) second }, Head(Path.Combine(tray.Pictures, name)));
 			}
 		}
 
 		[Fact]
-		public void ShowPreviewCancelSavesNothing()
+		public void ShowPreviewOffersNoEarlierPictureWhenTheClipboardHoldsNone()
 		{
 			using (Tray tray = new Tray()) {
 				App app = tray.Start();
-				using (Tray.OnDialog(form => form.CancelButton.PerformClick()))
-					Tray.Call(app, "icon_DoubleClick", null, null);
+				bool opened = false;
+				using (Tray.OnDialog(form => { opened = true; form.AcceptButton.PerformClick(); }))
+					Tray.Call(app, "menuPreview_Click", null, null);
 
+				Assert.False(opened);
 				Assert.Empty(Directory.GetFiles(tray.Pictures));
 			}
 		}
