@@ -14,7 +14,7 @@ namespace PasteOff {
 		Icon WithImage;
 		Icon NoImage;
 	    NotifyIcon icon = new NotifyIcon();
-		ConfigForm c;
+		ConfigForm configForm;
 		PreviewForm previewForm = new PreviewForm ();
 
 		ContextMenu cm = new ContextMenu();
@@ -48,7 +48,7 @@ namespace PasteOff {
 			config = new Config("PasteOff");
 			config.Load();
 
-			c = new ConfigForm (config);
+			configForm = new ConfigForm (config);
 
 			icon.Click += icon_Click;
 
@@ -102,8 +102,8 @@ namespace PasteOff {
 
 		void menuConfig_Click(object sender, EventArgs e)
 		{
-			if (! c.Visible)
-				c.ShowDialog();
+			if (! configForm.Visible)
+				configForm.ShowDialog();
 		}
 
 		void menuExit_Click(object sender, EventArgs e)
