@@ -268,8 +268,7 @@ namespace PasteOff {
 		void GetBitmapFromClipboard(IDataObject data)
 		{
 			// The true argument allows conversion from other clipboard formats into a bitmap.
-			Bitmap image = (Bitmap)data.GetData(DataFormats.Bitmap, true);
-			theImage = image;
+			theImage = (Bitmap)data.GetData(DataFormats.Bitmap, true);
 		}
 
 		void menuSaveDirect_Click(object sender, EventArgs e)
